@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component; Start has no body.
+/// </summary>
+public class CameraMobileAdjustments : MonoBehaviour
+{
+    void Start()
+    {
+    }
+}
