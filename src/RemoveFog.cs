@@ -46,7 +46,7 @@ public class RemoveFog : MonoBehaviour
     void RemoveFogAroundTile(Vector3 tileCoord, bool NeighboursNeighbours = false)
     {
         grid.GetCenter(tileCoord, out Vector2Int tile);
-        Vector2Int[] tiles = NeighboursNeighbours ? grid.GetNeighboursNeighbours(tile) : grid.GetNeighbours(tile);
+        var tiles = NeighboursNeighbours ? grid.GetNeighboursNeighbours(tile) : grid.GetNeighbours(tile);
         foreach (var item in tiles)
         {
             RemoveFogOfTile(item);
