@@ -66,7 +66,7 @@ public static class Scenes
         GameObject mainCamera = New("Main Camera");
         mainCamera.tag = "MainCamera";
         mainCamera.transform.position = new Vector3(0, 50, 0);
-        Camera camera = With<Camera>(mainCamera, ("orthographic", true), ("orthographicSize", 40f), ("pixelWidth", 1000), ("pixelHeight", 800));
+        Camera camera = With<Camera>(mainCamera, ("orthographicSize", 40f), ("pixelWidth", 1000), ("pixelHeight", 800));
         With<BoxCollider>(New("Water"), ("size", new Vector3(200, 0.1f, 200)));
 
         GameObject fog = New("Fog");
@@ -106,11 +106,13 @@ public static class Scenes
         tutorialMessage.SetActive(false);
         GameObject tutorial = Rect("Tutorial", canvas, new Vector2(40, 760), new Vector2(80, 40));
         Button("Tutorial", With<TutorialButton>(tutorial, ("m_tutorialMessage", tutorialMessage)).TutorialPopup, tutorial);
-        GameObject pause = Button("Pause", null, Rect("Pause", canvas, new Vector2(960, 20), new Vector2(80, 30)));
-        GameObject resume = Button("Resume", null, Rect("Resume", canvas, new Vector2(960, 20), new Vector2(80, 30)));
+        GameObject pause = Rect("Pause", canvas, new Vector2(960, 20), new Vector2(80, 30));
+        GameObject resume = Rect("Resume", canvas, new Vector2(960, 20), new Vector2(80, 30));
         resume.SetActive(false);
-        GameObject restart = Button("Restart", menu.StartGame, Rect("Restart", canvas, new Vector2(870, 20), new Vector2(80, 30)));
-        GameObject menuButton = Button("Menu", menu.BackToMenu, Rect("Menu", canvas, new Vector2(780, 20), new Vector2(80, 30)));
+        GameObject restart = Rect("Restart", canvas, new Vector2(870, 20), new Vector2(80, 30));
+        Button("Restart", menu.StartGame, restart);
+        GameObject menuButton = Rect("Menu", canvas, new Vector2(780, 20), new Vector2(80, 30));
+        Button("Menu", menu.BackToMenu, menuButton);
         GameObject collectibleText = New("CollectibleText", typeof(TextMeshProUGUI), typeof(UpdateCollectibleDisplayText));
 
         // Level.
@@ -143,7 +145,7 @@ public static class Scenes
         CharacterHexGridPointAndClickMovement movement = With<CharacterHexGridPointAndClickMovement>(player,
             ("m_hexGrid", hexGrid), ("heightOffset", 1f), ("removeFog", removeFog), ("m_squashStretch", player.AddComponent<Animator>()));
         UpdateCollectibleDisplayText counter = collectibleText.GetComponent<UpdateCollectibleDisplayText>();
-        CollectiblesPickup pickup = With<CollectiblesPickup>(player, ("m_collectiblesHandler", collectibles),
+        With<CollectiblesPickup>(player, ("m_collectiblesHandler", collectibles),
             ("m_collectSound", player.AddComponent<AudioSource>()), ("m_pickedUpCollectible", Event(counter.UpdateCollectedAmount, () => alterTime.AddTime())));
         GameObject landingEffect = New("LandingEffect", player.transform.position, player, typeof(ParticleSystem));
         SimpleCharacterClickMovement clickMovement = With<SimpleCharacterClickMovement>(player, ("m_jumpSound", player.AddComponent<AudioSource>()),
@@ -168,8 +170,8 @@ public static class Scenes
         timeEvents.m_timeWentBackUp = Event(timerBox.ReturnToInitialColor, timeEvents.ResetVignetteValues);
 
         // The kit's pause: the player's condition follows the Pause and Resume buttons.
-        Buttons["Pause"] = (pause, () => SetPaused(character, pause, resume, true));
-        Buttons["Resume"] = (resume, () => SetPaused(character, pause, resume, false));
+        Button("Pause", () => SetPaused(character, pause, resume, true), pause);
+        Button("Resume", () => SetPaused(character, pause, resume, false), resume);
     }
 
     private static void SetPaused(Character character, GameObject pause, GameObject resume, bool paused)
@@ -210,11 +212,9 @@ public static class Scenes
         return gameObject;
     }
 
-    private static GameObject Button(string name, UnityAction press, GameObject button = null)
+    private static void Button(string name, UnityAction press, GameObject button = null)
     {
-        button ??= New(name);
-        Buttons[name] = (button, press);
-        return button;
+        Buttons[name] = (button ?? New(name), press);
     }
 
     /// <summary>

@@ -61,8 +61,6 @@ namespace MoreMountains.TopDownEngine
         public enum CharacterConditions
         {
             Normal,
-            ControlledMovement,
-            Frozen,
             Paused,
             Dead
         }

@@ -43,7 +43,6 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
         public Transform transform { get; private set; }
-        public GameObject gameObject => this;
 
         public GameObject(string name, params Type[] components)
         {
@@ -173,11 +172,7 @@ namespace UnityEngine
         public Quaternion rotation { get; set; }
         public Vector3 localEulerAngles { get; set; }
 
-        public Transform parent
-        {
-            get => m_parent;
-            set => SetParent(value);
-        }
+        public Transform parent => m_parent;
 
         public Vector3 position
         {

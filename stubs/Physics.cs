@@ -73,7 +73,7 @@ namespace UnityEngine
                 if (enter <= exit && enter > 0 && enter < nearest)
                 {
                     nearest = enter;
-                    hitInfo = new RaycastHit { point = ray.origin + ray.direction * enter, collider = collider };
+                    hitInfo = new RaycastHit { point = ray.origin + ray.direction * enter };
                 }
             }
             return nearest < float.MaxValue;
@@ -85,7 +85,6 @@ namespace UnityEngine
     /// </summary>
     public class Camera : Behaviour
     {
-        public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5;
         public int pixelWidth { get; set; }
         public int pixelHeight { get; set; }
