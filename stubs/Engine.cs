@@ -33,6 +33,9 @@ namespace UnityEngine
         private static bool s_building;
         internal static long s_micros;
 
+        /// <summary>The colliders that take part in physics now: alive and on active objects.</summary>
+        internal static IEnumerable<Collider> LiveColliders => s_colliders.Where(c => !c.m_destroyed && c.gameObject.activeInHierarchy);
+
         /// <summary>True once Application.Quit() was called.</summary>
         public static bool QuitRequested { get; private set; }
 
@@ -247,7 +250,7 @@ namespace UnityEngine
         /// </summary>
         private static void CheckTriggers()
         {
-            List<Collider> live = s_colliders.Where(c => !c.m_destroyed && c.gameObject.activeInHierarchy).ToList();
+            List<Collider> live = LiveColliders.ToList();
             HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
             foreach (Collider trigger in live.Where(c => c.isTrigger))
             {

@@ -47,7 +47,7 @@ namespace UnityEngine
         {
             hitInfo = default;
             float nearest = float.MaxValue;
-            foreach (Collider collider in Engine.s_colliders.Where(c => !c.m_destroyed && c.gameObject.activeInHierarchy))
+            foreach (Collider collider in Engine.LiveColliders)
             {
                 (Vector3 min, Vector3 max) = collider.Bounds;
                 float enter = 0, exit = float.MaxValue;
