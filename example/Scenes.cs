@@ -91,8 +91,9 @@ public static class Scenes
         GameObject collectible = New("Collectible", Vector3.zero, prefabs, typeof(Collectible), typeof(CollectiblesHover));
         collectible.tag = "Collectible";
         With<BoxCollider>(collectible, ("isTrigger", true), ("size", new Vector3(0.5f, 0.5f, 0.5f)));
-        GameObject arrow = New("Arrow", Vector3.zero, prefabs, typeof(DirectionalArrow));
-        New("ArrowImage", Vector3.zero, arrow, typeof(Image));
+        GameObject arrow = Rect("Arrow", prefabs, new Vector2(0, 0), new Vector2(30, 30));
+        arrow.AddComponent<DirectionalArrow>();
+        Rect("ArrowImage", arrow, new Vector2(0, 0), new Vector2(30, 30)).AddComponent<Image>();
         GameObject block = New("Block", Vector3.zero, prefabs, typeof(MoveBlock), typeof(MeshRenderer));
         block.transform.localScale = new Vector3(1.3f, 1, 1.3f);
 
@@ -129,7 +130,7 @@ public static class Scenes
 
         GameObject timer = New("Timer");
         timer.tag = "Timer";
-        With<MMCountdown>(timer, ("CurrentTime", 180f));
+        MMCountdown countdown = With<MMCountdown>(timer, ("CurrentTime", 180f));
         AlterTime alterTime = timer.AddComponent<AlterTime>();
         timer.AddComponent<Image>();
         TimerBoxColourChange timerBox = With<TimerBoxColourChange>(timer, ("m_newColor", Color.red));
@@ -172,6 +173,8 @@ public static class Scenes
         // The kit's pause: the player's condition follows the Pause and Resume buttons.
         Button("Pause", () => SetPaused(character, pause, resume, true), pause);
         Button("Resume", () => SetPaused(character, pause, resume, false), resume);
+        // The kit's game over: the player's condition becomes Dead when the countdown ends.
+        countdown.CountdownEnded = Event(() => character.ConditionState.ChangeState(CharacterStates.CharacterConditions.Dead));
     }
 
     private static void SetPaused(Character character, GameObject pause, GameObject resume, bool paused)

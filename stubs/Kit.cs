@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 
 namespace MoreMountains.Tools
@@ -40,6 +41,8 @@ namespace MoreMountains.Tools
     public class MMCountdown : MonoBehaviour
     {
         public float CurrentTime;
+        /// <summary>Raised once, when CurrentTime reaches 0 while the countdown runs.</summary>
+        public UnityEvent CountdownEnded = new UnityEvent();
         private bool m_running = true;
 
         private void Update()
@@ -47,6 +50,11 @@ namespace MoreMountains.Tools
             if (m_running)
             {
                 CurrentTime = Math.Max(0, CurrentTime - Time.deltaTime);
+                if (CurrentTime == 0)
+                {
+                    m_running = false;
+                    CountdownEnded.Invoke();
+                }
             }
         }
 

@@ -40,11 +40,14 @@ public class RuleTests
         Transform lifted = Play.Grid.GetTile(empty[0]).transform;
         float liftedHeight = lifted.position.y;
         Play.Do("button Pause");
-        Character character = Play.Player.GetComponent<Character>();
 
         foreach (CharacterStates.CharacterConditions condition in new[] { CharacterStates.CharacterConditions.Paused, CharacterStates.CharacterConditions.Dead })
         {
-            character.ConditionState.ChangeState(condition);
+            if (condition == CharacterStates.CharacterConditions.Dead)
+            {
+                // The countdown running out is the game over.
+                Play.Do("button Resume", "wait 181");
+            }
             Play.At("click", new Vector2Int(4, 0));
             Play.At("click", empty[1]);
             Play.Do("wait 1");
