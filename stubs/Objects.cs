@@ -148,7 +148,7 @@ namespace UnityEngine
 
         public static GameObject FindGameObjectWithTag(string tag)
         {
-            return Engine.s_objects.FirstOrDefault(o => !o.m_destroyed && o.activeInHierarchy && o.CompareTag(tag));
+            return Engine.Objects.FirstOrDefault(o => o.activeInHierarchy && o.CompareTag(tag));
         }
     }
 

@@ -205,10 +205,7 @@ public class JobTests
         float maxDistance = arrow.GetComponent<DirectionalArrow>().MaxArrowDistance;
         Assert.Equal(1 - 0.87f * Vector3.Distance(collectible.transform.position, player) / maxDistance, arrow.GetComponentInChildren<Image>().color.a, 2);
 
-        foreach (GameObject other in Play.All("Collectible(Clone)"))
-        {
-            Play.MovePlayer(other.transform.position - new Vector3(0, 1, 0));
-        }
+        CollectAll();
         Play.Do("wait 0.02");
         DirectionalArrow final = Play.All("Arrow(Clone)").Single().GetComponent<DirectionalArrow>();
         Assert.Equal(Play.Find("EndPlatform(Clone)").transform.position, final.EndIslandPosition);
@@ -216,12 +213,17 @@ public class JobTests
         Assert.NotNull(Play.Find("PortalLight"));
     }
 
-    private static void CollectAllAndEnterTheEndArea()
+    private static void CollectAll()
     {
         foreach (GameObject collectible in Play.All("Collectible(Clone)"))
         {
             Play.MovePlayer(collectible.transform.position - new Vector3(0, 1, 0));
         }
+    }
+
+    private static void CollectAllAndEnterTheEndArea()
+    {
+        CollectAll();
         Play.MovePlayer(Play.Find("EndPlatform(Clone)").transform.position + new Vector3(0, 1, 0));
     }
 
