@@ -27,6 +27,9 @@ public static class Scenes
     /// <summary>The world point of tile (3, 0), where the player starts.</summary>
     public static readonly Vector3 StartTile = new Vector3(-42.75f, 0, -34.5f);
 
+    /// <summary>The player's condition that the pause replaced, given back on Resume.</summary>
+    private static CharacterStates.CharacterConditions s_conditionBeforePause;
+
     public static void Register()
     {
         Scene("Intro", () => New("IntroWaiter").AddComponent<IntroWaiter>());
@@ -170,16 +173,21 @@ public static class Scenes
         timeEvents.m_timeIsRunningOut = Event(timerBox.TurnRed, timeEvents.StartVignetteLoop);
         timeEvents.m_timeWentBackUp = Event(timerBox.ReturnToInitialColor, timeEvents.ResetVignetteValues);
 
-        // The kit's pause: the player's condition follows the Pause and Resume buttons.
-        Button("Pause", () => SetPaused(character, pause, resume, true), pause);
-        Button("Resume", () => SetPaused(character, pause, resume, false), resume);
+        // The kit's pause: it holds the player's condition and the countdown until Resume.
+        Button("Pause", () => SetPaused(character, countdown, pause, resume, true), pause);
+        Button("Resume", () => SetPaused(character, countdown, pause, resume, false), resume);
         // The kit's game over: the player's condition becomes Dead when the countdown ends.
         countdown.CountdownEnded = Event(() => character.ConditionState.ChangeState(CharacterStates.CharacterConditions.Dead));
     }
 
-    private static void SetPaused(Character character, GameObject pause, GameObject resume, bool paused)
+    private static void SetPaused(Character character, MMCountdown countdown, GameObject pause, GameObject resume, bool paused)
     {
-        character.ConditionState.ChangeState(paused ? CharacterStates.CharacterConditions.Paused : CharacterStates.CharacterConditions.Normal);
+        if (paused)
+        {
+            s_conditionBeforePause = character.ConditionState.CurrentState;
+        }
+        character.ConditionState.ChangeState(paused ? CharacterStates.CharacterConditions.Paused : s_conditionBeforePause);
+        countdown.enabled = !paused;
         MMPersistentSingleton<GameManager>.Instance.Paused = paused;
         pause.SetActive(!paused);
         resume.SetActive(paused);

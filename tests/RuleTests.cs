@@ -45,12 +45,18 @@ public class RuleTests
         {
             if (condition == CharacterStates.CharacterConditions.Dead)
             {
-                // The countdown running out is the game over.
-                Play.Do("button Resume", "wait 181");
+                // The countdown running out is the game over, and a pause does not end it.
+                Play.Do("button Resume", "wait 181", "button Pause", "button Resume");
             }
+            float timeLeft = Play.TimeLeft;
             Play.At("click", new Vector2Int(4, 0));
             Play.At("click", empty[1]);
             Play.Do("wait 1");
+            if (condition == CharacterStates.CharacterConditions.Paused)
+            {
+                // The pause holds the countdown.
+                Assert.Equal(timeLeft, Play.TimeLeft);
+            }
             Assert.DoesNotContain("Can move", Play.Log);
             Assert.Equal(new Vector2Int(3, 0), Play.TileOf(Play.Player.transform.position));
             Assert.Equal(FieldType.EmptySpot, Play.Grid.GetFieldTypeValue(empty[1]));
