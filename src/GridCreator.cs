@@ -202,11 +202,11 @@ public class GridCreator : MonoBehaviour
             {
                 // Groups add their extra placed tiles to the loop counter, so one group uses up
                 // several slots of the object budget.
-                index += PlaceIslandGroups(tileCenter, currentPosition, objectSize);
+                index += PlaceIslandGroups(random, tileCenter, currentPosition, objectSize);
                 continue;
             }
 
-            index += PlaceRockGroups(tileCenter, currentPosition);
+            index += PlaceRockGroups(random, tileCenter, currentPosition);
         }
     }
 
@@ -229,10 +229,9 @@ public class GridCreator : MonoBehaviour
     /// spread whose side columns depend on row parity; any other value makes a spread using fixed
     /// horizontal offsets.
     /// </summary>
-    private int PlaceIslandGroups(Vector3 tileCenter, Vector2Int tile, int objectArrangement)
+    private int PlaceIslandGroups(System.Random random, Vector3 tileCenter, Vector2Int tile, int objectArrangement)
     {
         Vector2Int[] tileArray = new Vector2Int[7];
-        System.Random random = new System.Random();
         tileArray[0] = tile;
         if (objectArrangement == 2)
         {
@@ -273,11 +272,10 @@ public class GridCreator : MonoBehaviour
     /// Grows a rock chain of five tiles by random walk: each step moves from the last tile to one
     /// of its six hex neighbours.
     /// </summary>
-    private int PlaceRockGroups(Vector3 tileCenter, Vector2Int currentTile)
+    private int PlaceRockGroups(System.Random random, Vector3 tileCenter, Vector2Int currentTile)
     {
         Vector2Int[] rockTiles = new Vector2Int[5];
         Vector2Int[] usedTiles = new Vector2Int[5];
-        System.Random random = new System.Random();
         rockTiles[0] = currentTile;
         usedTiles[0] = currentTile;
 
@@ -339,8 +337,7 @@ public class GridCreator : MonoBehaviour
 
                 result++;
                 m_gridHex.SetFieldTypeValue(tile, fieldType);
-                Vector3 tileCenternew = m_gridHex.GetWorldPosition(tile);
-                tileCenternew.y = tileCenter.y;
+                Vector3 tileCenternew = m_gridHex.GetWorldPosition(tile) + tileCenter - m_gridHex.GetWorldPosition(tileArray[0]);
                 Instantiate(gameObject, tileCenternew, gameObject.transform.rotation);
             }
         }

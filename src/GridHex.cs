@@ -180,8 +180,9 @@ public class GridHex
 
             if (distance < distance2)
             {
+                // A replaced best cell within 0.1 stays as the second cell.
+                center2 = Mathf.Abs(distance - distance2) < 0.1f ? new Vector2Int(centerToReturn.x, centerToReturn.z) : Vector2Int.zero;
                 centerToReturn = coord;
-                center2 = Vector2Int.zero;
             }
             else if (Mathf.Abs((distance) - (distance2)) < 0.1f)
             {

@@ -62,6 +62,12 @@ public class HexHighlight : ControlledMonoBehaviour
             else
                 m_lastHighlight = null;
         }
+        else if (m_lastHighlight != null)
+        {
+            // The pointer left every collider, so the lifted tile is restored.
+            RemoveHighlight();
+            m_lastHighlight = null;
+        }
     }
 
     private void SetHighlight()

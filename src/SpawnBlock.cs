@@ -33,6 +33,7 @@ public class SpawnBlock : ControlledMonoBehaviour
     private GridHex m_grid;
 
     private GameObject[] m_blocks;
+    private FieldType[] m_blockCellTypes;
     private const int m_blocksAmount = 5;
     private int m_index;
     private Material[] m_colourChange;
@@ -46,6 +47,7 @@ public class SpawnBlock : ControlledMonoBehaviour
         m_Camera = Camera.main;
         m_grid = m_hexGrid.GetComponent<GridCreator>().GetGrid();
         m_blocks = new GameObject[m_blocksAmount];
+        m_blockCellTypes = new FieldType[m_blocksAmount];
         m_index = 0;
         m_colourChange = new Material[] { m_ice2, m_ice3, m_ice4, m_darkestIce };
         m_click = m_playerInput.actions.FindAction("Click");
@@ -82,6 +84,7 @@ public class SpawnBlock : ControlledMonoBehaviour
                     float blockHalfHeight = m_block.transform.localScale.y / 2;
                     Vector3 locat = new Vector3(worldPos.x, worldPos.y - blockHalfHeight, worldPos.z);
                     GameObject newBlock = Instantiate(m_block, locat, m_block.transform.rotation);
+                    FieldType cellType = m_grid.GetFieldTypeValue(grid);
                     m_grid.SetFieldTypeValue(grid, FieldType.WalkableGround);
                     // From the sixth block on, the oldest slot is recycled; m_index % 5 selects
                     // it.
@@ -89,6 +92,7 @@ public class SpawnBlock : ControlledMonoBehaviour
                         RemoveOldestBlock(newBlock);
                     else
                         m_blocks[m_index] = newBlock;
+                    m_blockCellTypes[m_index % m_blocks.Length] = cellType;
 
                     m_damageNumber.transform.position = worldPos;
                     m_blockSpawned.Invoke();
@@ -129,16 +133,17 @@ public class SpawnBlock : ControlledMonoBehaviour
         int index = m_index % m_blocks.Length;
         // The block is flagged to sink before it is destroyed, which stops MoveBlock raising it.
         m_blocks[index].GetComponent<MoveBlock>().ToBeDestroyed = true;
-        StartCoroutine(DestroyBlock(m_blocks[index]));
+        StartCoroutine(DestroyBlock(m_blocks[index], m_blockCellTypes[index]));
         m_blocks[index] = newBlock;
     }
 
-    private IEnumerator DestroyBlock(GameObject oldBlock)
+    private IEnumerator DestroyBlock(GameObject oldBlock, FieldType cellType)
     {
         oldBlock.GetComponent<Renderer>().material = m_sinkingIce;
-        // The cell stays walkable during the sinking delay and only then reverts to empty.
+        // The cell stays walkable during the sinking delay and only then reverts to the empty type
+        // it had before the block.
         yield return new WaitForSeconds(1.2f);
-        m_grid.SetFieldTypeValue(oldBlock.transform.position, FieldType.EmptySpot);
+        m_grid.SetFieldTypeValue(oldBlock.transform.position, cellType);
         Destroy(oldBlock);
     }
 
