@@ -49,19 +49,19 @@ public class CharacterJumpDistanceIndicator : MonoBehaviour
         Vector2Int hitTileCenterCoordinates;
         m_grid.GetCenter(transform.position, out hitTileCenterCoordinates);
         
-        var firstMiddleNeighbours = m_grid.GetNeighboursNeighbours(hitTileCenterCoordinates);
+        var neighboursNeighbours = m_grid.GetNeighboursNeighbours(hitTileCenterCoordinates);
 
-        foreach (var neighbours in firstMiddleNeighbours)
+        foreach (var neighbour in neighboursNeighbours)
         {
-            m_currentHighlights.Add(neighbours);
+            m_currentHighlights.Add(neighbour);
 
-            foreach (var tower in m_grid.GetNeighbours(neighbours))
+            foreach (var adjacentTile in m_grid.GetNeighbours(neighbour))
             {
-                if (!firstMiddleNeighbours.Contains(tower) &&
-                    !m_currentHighlights.Contains(tower) &&
-                    tower != hitTileCenterCoordinates)
+                if (!neighboursNeighbours.Contains(adjacentTile) &&
+                    !m_currentHighlights.Contains(adjacentTile) &&
+                    adjacentTile != hitTileCenterCoordinates)
                 {
-                    m_currentHighlights.Add(tower);
+                    m_currentHighlights.Add(adjacentTile);
                 }
             }
         }

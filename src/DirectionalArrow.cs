@@ -10,7 +10,7 @@ public class DirectionalArrow : MonoBehaviour
     private Vector3 m_worldSpaceGoalPosition;
     private Color m_startColor;
     private Color m_endColor;
-    private GameObject m_playerTransform;
+    private GameObject m_player;
     private RectTransform m_canvasRectTransform;
     private Camera m_uICamera;
     private const float m_offset = 24.5f;
@@ -47,7 +47,7 @@ public class DirectionalArrow : MonoBehaviour
 
     private void PositionOnPlayer()
     {
-        m_playerTransform = LevelManager.Instance.Players[0].gameObject;
+        m_player = LevelManager.Instance.Players[0].gameObject;
         Vector3 screenPosition = Camera.main.WorldToScreenPoint(LevelManager.Instance.Players[0].gameObject.transform.position);
         Vector2 referencePixel;
         RectTransformUtility.ScreenPointToLocalPointInRectangle(m_canvasRectTransform,
@@ -84,7 +84,7 @@ public class DirectionalArrow : MonoBehaviour
     /// </summary>
     private void AdaptColor()
     {
-        float goalPositionRate = Vector3.Distance(m_worldSpaceGoalPosition, m_playerTransform.transform.position) / MaxArrowDistance;
+        float goalPositionRate = Vector3.Distance(m_worldSpaceGoalPosition, m_player.transform.position) / MaxArrowDistance;
         gameObject.GetComponentInChildren<UnityEngine.UI.Image>().color = Color.Lerp(m_endColor, m_startColor, 
             goalPositionRate);
     }

@@ -176,10 +176,10 @@ public class GridCreator : MonoBehaviour
             {
                 objectSize = random.Next(0, 2);
 
-                GameObject gameObject = null;
+                GameObject prefab = null;
                 if (objectSize == 0)
                 {
-                    gameObject = m_island;
+                    prefab = m_island;
                     tileCenter.y += m_island.transform.lossyScale.y / 2;
 
                     m_gridHex.SetFieldTypeValue(currentPosition, FieldType.WalkableGround);
@@ -187,11 +187,11 @@ public class GridCreator : MonoBehaviour
                 }
                 else
                 {
-                    gameObject = m_rocks;
+                    prefab = m_rocks;
                     tileCenter += m_rocksSpawnOffset;
                     m_gridHex.SetFieldTypeValue(currentPosition, FieldType.NotWalkableGround);
                 }
-                Instantiate(gameObject, tileCenter, gameObject.transform.rotation);
+                Instantiate(prefab, tileCenter, prefab.transform.rotation);
                 continue;
             }
 
@@ -326,19 +326,19 @@ public class GridCreator : MonoBehaviour
     /// groups are clipped at edges and around existing objects. Every tile uses the anchor's height
     /// and offset.
     /// </summary>
-    private int SpawnGameObjectGroup(Vector2Int[] tileArray, Vector3 tileCenter, GameObject gameObject)
+    private int SpawnGameObjectGroup(Vector2Int[] tileArray, Vector3 tileCenter, GameObject prefab)
     {
         int result = 0;
         foreach (Vector2Int tile in tileArray)
         {
             if (tile.x >= 0 && tile.x < m_xTileAmount && tile.y >= 0 && tile.y < m_yTileAmount && m_gridHex.GetFieldTypeValue(tile) == FieldType.EmptySpot)
             {
-                FieldType fieldType = gameObject == m_island ? FieldType.WalkableGround : FieldType.NotWalkableGround;
+                FieldType fieldType = prefab == m_island ? FieldType.WalkableGround : FieldType.NotWalkableGround;
 
                 result++;
                 m_gridHex.SetFieldTypeValue(tile, fieldType);
-                Vector3 tileCenternew = m_gridHex.GetWorldPosition(tile) + tileCenter - m_gridHex.GetWorldPosition(tileArray[0]);
-                Instantiate(gameObject, tileCenternew, gameObject.transform.rotation);
+                Vector3 tilePosition = m_gridHex.GetWorldPosition(tile) + tileCenter - m_gridHex.GetWorldPosition(tileArray[0]);
+                Instantiate(prefab, tilePosition, prefab.transform.rotation);
             }
         }
 

@@ -16,13 +16,13 @@ public class GridHex
     private const float m_ZPositionMultiplier = 0.865f;
     public List<GameObject> TileInJumpDistanceIndicators { get; private set; }
 
-    public GridHex(int width, int height, Vector3 origin, Material gridMaterial, Material highlightMaterial, ParticleSystem fogEffect, float cellSize = 1, float separatorWidth = 0.01f, float seperatorHeight = 0.1f)
+    public GridHex(int width, int height, Vector3 origin, Material gridMaterial, Material highlightMaterial, ParticleSystem fogEffect, float cellSize = 1, float separatorWidth = 0.01f, float separatorHeight = 0.1f)
     {
         m_width = width;
         m_height = height;
         m_origin = origin;
         m_cellSize = cellSize;
-        m_separatorHeight = seperatorHeight;
+        m_separatorHeight = separatorHeight;
         TileInJumpDistanceIndicators = new List<GameObject>();
         m_gridArray = new (FieldType, GameObject)[width, height];
         // cellH is sqrt(3)/6 of the cell size, about 0.433 for size 1.5.
@@ -41,15 +41,15 @@ public class GridHex
         fogEffect.gameObject.SetActive(false);
 
         //Set grid field highlight for movement range
-        Vector2Int lastHighlightTile = new Vector2Int(6, 6);
-        List<Vector2Int> firstHighlight = GetNeighboursNeighbours(lastHighlightTile);
+        Vector2Int highlightCenter = new Vector2Int(6, 6);
+        List<Vector2Int> firstHighlight = GetNeighboursNeighbours(highlightCenter);
         List<Vector2Int> neighboursNeighboursList = new List<Vector2Int>();
         foreach (var item in firstHighlight)
         {
             neighboursNeighboursList.Add(item);
             foreach (var item2 in GetNeighbours(item))
             {
-                if (!firstHighlight.Contains(item2) && !neighboursNeighboursList.Contains(item2) && item2 != lastHighlightTile)
+                if (!firstHighlight.Contains(item2) && !neighboursNeighboursList.Contains(item2) && item2 != highlightCenter)
                     neighboursNeighboursList.Add(item2);
             }
         }

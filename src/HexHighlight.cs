@@ -35,9 +35,9 @@ public class HexHighlight : ControlledMonoBehaviour
     {
         // While the first player is Paused the highlight is frozen, including the currently lifted
         // tile.
-        var playerHealth = LevelManager.Instance.Players[0].ConditionState.CurrentState;
+        var playerCondition = LevelManager.Instance.Players[0].ConditionState.CurrentState;
 
-        if (playerHealth == CharacterStates.CharacterConditions.Paused)
+        if (playerCondition == CharacterStates.CharacterConditions.Paused)
             return;
 
         Vector3 mousePos = m_clickPosition.ReadValue<Vector2>();
@@ -50,9 +50,9 @@ public class HexHighlight : ControlledMonoBehaviour
             if (m_lastHighlight != null)
                RemoveHighlight();
 
-            var hitNetType = m_gridHex.GetFieldTypeValue(hit.point);
+            var hitFieldType = m_gridHex.GetFieldTypeValue(hit.point);
 
-            if (hitNetType == FieldType.EmptySpot || hitNetType == FieldType.EmptySpotWithoutRandomSpawns)
+            if (hitFieldType == FieldType.EmptySpot || hitFieldType == FieldType.EmptySpotWithoutRandomSpawns)
             {
                 m_lastHighlight = GetLastHighlight(hit);
 

@@ -94,9 +94,9 @@ public class HexMeshRenderer : MonoBehaviour
     {
         // The -30 degree offset puts corners at -30, 30, 90 and so on, giving the hex a pointy top
         // along z.
-        float angle_deg = 60 * index - 30;
-        float angle_rad = Mathf.Deg2Rad * angle_deg;
-        return new Vector3((size * Mathf.Cos(angle_rad)), height, size * Mathf.Sin(angle_rad));
+        float angleDeg = 60 * index - 30;
+        float angleRad = Mathf.Deg2Rad * angleDeg;
+        return new Vector3((size * Mathf.Cos(angleRad)), height, size * Mathf.Sin(angleRad));
     }
 
     void CombineFaces()

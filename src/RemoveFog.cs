@@ -43,10 +43,10 @@ public class RemoveFog : MonoBehaviour
         RemoveFogAroundTile(position, true);
     }
 
-    void RemoveFogAroundTile(Vector3 tileCoord, bool NeighboursNeighbours = false)
+    void RemoveFogAroundTile(Vector3 position, bool neighboursNeighbours = false)
     {
-        grid.GetCenter(tileCoord, out Vector2Int tile);
-        var tiles = NeighboursNeighbours ? grid.GetNeighboursNeighbours(tile) : grid.GetNeighbours(tile);
+        grid.GetCenter(position, out Vector2Int tile);
+        var tiles = neighboursNeighbours ? grid.GetNeighboursNeighbours(tile) : grid.GetNeighbours(tile);
         foreach (var item in tiles)
         {
             RemoveFogOfTile(item);
@@ -55,8 +55,8 @@ public class RemoveFog : MonoBehaviour
 
     void RemoveFogOfTile(Vector2Int tile)
     {
-        GameObject tileFie = grid.GetTile(tile);
-        HexMeshRenderer hex = tileFie?.GetComponent<HexMeshRenderer>();
+        GameObject tileObject = grid.GetTile(tile);
+        HexMeshRenderer hex = tileObject?.GetComponent<HexMeshRenderer>();
         // Null when there is no tile object or it has no HexMeshRenderer; disabled renderers are
         // skipped.
         if (hex != null && hex.enabled)

@@ -54,13 +54,13 @@ public class SimpleCharacterClickMovement : ControlledMonoBehaviour
         }
         else if (m_click.WasPressedThisFrame())
         {
-            Vector3 _Position = m_clickPosition.ReadValue<Vector2>();
+            Vector3 screenPosition = m_clickPosition.ReadValue<Vector2>();
 
             // A click counts only if the ray hits a collider; MoveTo decides whether the hit point
             // is a valid target.
-            if (Physics.Raycast(m_Camera.ScreenPointToRay(_Position), out var _Hit))
+            if (Physics.Raycast(m_Camera.ScreenPointToRay(screenPosition), out var hit))
             {
-                if (m_movement.MoveTo(_Hit.point)) m_moving = true;
+                if (m_movement.MoveTo(hit.point)) m_moving = true;
             }
         }
     }

@@ -75,17 +75,17 @@ public class SpawnBlock : ControlledMonoBehaviour
                 if (ClickedOnButton(hit.point))
                     return;
 
-                m_grid.GetCenter(hit.point, out Vector2Int grid);
-                Vector3 worldPos = m_grid.GetWorldPosition(grid);
+                m_grid.GetCenter(hit.point, out Vector2Int cell);
+                Vector3 worldPos = m_grid.GetWorldPosition(cell);
                 // Only empty cells accept a block; the cell becomes walkable at once, before the
                 // block has finished rising.
-                if (m_grid.GetFieldTypeValue(grid) == FieldType.EmptySpot || m_grid.GetFieldTypeValue(grid) == FieldType.EmptySpotWithoutRandomSpawns)//if empty there should not be a block so it wont happen ever
+                if (m_grid.GetFieldTypeValue(cell) == FieldType.EmptySpot || m_grid.GetFieldTypeValue(cell) == FieldType.EmptySpotWithoutRandomSpawns)//if empty there should not be a block so it wont happen ever
                 {
                     float blockHalfHeight = m_block.transform.localScale.y / 2;
-                    Vector3 locat = new Vector3(worldPos.x, worldPos.y - blockHalfHeight, worldPos.z);
-                    GameObject newBlock = Instantiate(m_block, locat, m_block.transform.rotation);
-                    FieldType cellType = m_grid.GetFieldTypeValue(grid);
-                    m_grid.SetFieldTypeValue(grid, FieldType.WalkableGround);
+                    Vector3 blockPosition = new Vector3(worldPos.x, worldPos.y - blockHalfHeight, worldPos.z);
+                    GameObject newBlock = Instantiate(m_block, blockPosition, m_block.transform.rotation);
+                    FieldType cellType = m_grid.GetFieldTypeValue(cell);
+                    m_grid.SetFieldTypeValue(cell, FieldType.WalkableGround);
                     // From the sixth block on, the oldest slot is recycled; m_index % 5 selects
                     // it.
                     if (m_index >= m_blocks.Length)

@@ -116,17 +116,17 @@ namespace MoreMountains.TopDownEngine
             {
                 Debug.DrawLine(current, current + distVector, Color.red, 3f);
                 current += distVector;
-                m_grid.GetCenter(current, out Vector2Int main, out Vector2Int offset);
-                // A non-zero offset means the sample lies between two cells, and both are checked
+                m_grid.GetCenter(current, out Vector2Int center, out Vector2Int center2);
+                // A non-zero center2 means the sample lies between two cells, and both are checked
                 // for blocking.
-                if (offset != Vector2Int.zero)
+                if (center2 != Vector2Int.zero)
                 {
-                    if (m_grid.GetFieldTypeValue(main) == FieldType.NotWalkableGround || m_grid.GetFieldTypeValue(offset) == FieldType.NotWalkableGround)
+                    if (m_grid.GetFieldTypeValue(center) == FieldType.NotWalkableGround || m_grid.GetFieldTypeValue(center2) == FieldType.NotWalkableGround)
                         return false;
                 }
                 else
                 {
-                    if (m_grid.GetFieldTypeValue(main) == FieldType.NotWalkableGround)
+                    if (m_grid.GetFieldTypeValue(center) == FieldType.NotWalkableGround)
                         return false;
                 }
             }
