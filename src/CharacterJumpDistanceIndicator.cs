@@ -15,7 +15,7 @@ public class CharacterJumpDistanceIndicator : MonoBehaviour
     /// </summary>
     void Start()
     {
-        m_grid = m_hexGrid.GetComponent<GridCreator>().GetGrid();
+        m_grid = m_hexGrid.GetGrid();
         m_currentHighlights = new List<Vector2Int>();
         m_lastCharacterPosition = transform.position;
 

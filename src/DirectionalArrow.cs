@@ -94,7 +94,7 @@ public class DirectionalArrow : MonoBehaviour
     {
         // Atan2(x, z) gives the goal's heading in the player's local frame, measured from its
         // forward axis, in degrees.
-        var direction = (float)(Mathf.Atan2(m_localSpaceGoalPosition.x, m_localSpaceGoalPosition.z) * 180 / Mathf.PI);
+        var direction = Mathf.Atan2(m_localSpaceGoalPosition.x, m_localSpaceGoalPosition.z) * Mathf.Rad2Deg;
         direction += 180;
         transform.localEulerAngles = new Vector3 (0, 180, direction);
     }

@@ -175,8 +175,8 @@ public class GridHex
         center2 = Vector2Int.zero;
         foreach (Vector3Int coord in neighbours)
         {
-            float distance = UnityEngine.Vector3.Distance(worldPosition, GetWorldPosition(new UnityEngine.Vector2Int(coord.x, coord.z)));
-            float distance2 = UnityEngine.Vector3.Distance(worldPosition, GetWorldPosition(new UnityEngine.Vector2Int(centerToReturn.x, centerToReturn.z)));
+            float distance = Vector3.Distance(worldPosition, GetWorldPosition(new Vector2Int(coord.x, coord.z)));
+            float distance2 = Vector3.Distance(worldPosition, GetWorldPosition(new Vector2Int(centerToReturn.x, centerToReturn.z)));
 
             if (distance < distance2)
             {
@@ -184,7 +184,7 @@ public class GridHex
                 center2 = Mathf.Abs(distance - distance2) < 0.1f ? new Vector2Int(centerToReturn.x, centerToReturn.z) : Vector2Int.zero;
                 centerToReturn = coord;
             }
-            else if (Mathf.Abs((distance) - (distance2)) < 0.1f)
+            else if (Mathf.Abs(distance - distance2) < 0.1f)
             {
                 center2.x = coord.x;
                 center2.y = coord.z;

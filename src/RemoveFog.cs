@@ -76,8 +76,8 @@ public class RemoveFog : MonoBehaviour
 
     public void ClearFogInLineOfSight(Vector3 current)
     {
-        // The "+ current - current" cancels out, so each step is one cell along lookDirection.
-        Vector3 lookVector = (lookDirection.normalized * grid.GetCellSize() * fogClearDistance + current - current) / fogClearDistance;
+        // Each step is one cell along lookDirection.
+        Vector3 lookVector = (lookDirection.normalized * grid.GetCellSize() * fogClearDistance) / fogClearDistance;
 
         RemoveFogAroundTile(current, true);
         for (int i = 0; i < fogClearDistance; i++)

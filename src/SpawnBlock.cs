@@ -121,7 +121,7 @@ public class SpawnBlock : ControlledMonoBehaviour
             while (loop > m_index - 5)
             {
                 if (loop >= 0)
-                    m_blocks[loop % 5].GetComponent<Renderer>().material = m_colourChange[newMaterial];
+                    m_blocks[loop % m_blocksAmount].GetComponent<Renderer>().material = m_colourChange[newMaterial];
                 loop--;
                 newMaterial++;
             }

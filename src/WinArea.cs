@@ -1,4 +1,5 @@
 using System.Collections;
+using MoreMountains.Tools;
 using MoreMountains.TopDownEngine;
 using UnityEngine;
 
@@ -14,9 +15,9 @@ public class WinArea : MonoBehaviour
             if (other.gameObject.GetComponent<CollectiblesPickup>().CanWin())
             {
                 GameObject timer = GameObject.FindGameObjectWithTag("Timer");
-                float time = timer.GetComponent<MoreMountains.Tools.MMCountdown>().CurrentTime;
+                float time = timer.GetComponent<MMCountdown>().CurrentTime;
                 
-                timer.GetComponent<MoreMountains.Tools.MMCountdown>().StopCountdown();
+                timer.GetComponent<MMCountdown>().StopCountdown();
                 Destroy(Arrow);
 
                 // A higher remaining time is better. A missing key reads as 0, so the first win
