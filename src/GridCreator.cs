@@ -329,6 +329,7 @@ public class GridCreator : MonoBehaviour
     private int SpawnGameObjectGroup(Vector2Int[] tileArray, Vector3 tileCenter, GameObject prefab)
     {
         int result = 0;
+        Vector3 anchorOffset = tileCenter - m_gridHex.GetWorldPosition(tileArray[0]);
         foreach (Vector2Int tile in tileArray)
         {
             if (tile.x >= 0 && tile.x < m_xTileAmount && tile.y >= 0 && tile.y < m_yTileAmount && m_gridHex.GetFieldTypeValue(tile) == FieldType.EmptySpot)
@@ -337,7 +338,7 @@ public class GridCreator : MonoBehaviour
 
                 result++;
                 m_gridHex.SetFieldTypeValue(tile, fieldType);
-                Vector3 tilePosition = m_gridHex.GetWorldPosition(tile) + tileCenter - m_gridHex.GetWorldPosition(tileArray[0]);
+                Vector3 tilePosition = m_gridHex.GetWorldPosition(tile) + anchorOffset;
                 Instantiate(prefab, tilePosition, prefab.transform.rotation);
             }
         }
